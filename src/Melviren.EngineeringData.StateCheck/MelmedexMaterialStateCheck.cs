@@ -1,6 +1,5 @@
 using System;
 
-using Melviren.ComponentSystem;
 using Melmedex.Core.Locale;
 using Melmedex.EngineeringData.Core;
 using Melmedex.EngineeringData.Material;

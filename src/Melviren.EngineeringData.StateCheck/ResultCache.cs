@@ -77,7 +77,7 @@ namespace Melmedex.EngineeringData.State
                 {
                     foreach (KeyValuePair<object, Dictionary<FilterDataColl, IState>> kvPair in _cacheStateColl)
                     {
-                        if ((kvPair.Key as IMaterial).ID == idUnknown)
+                        if (kvPair.Key is IMaterial && (kvPair.Key as IMaterial).ID == idUnknown)
                         {
                             RemoveCachedState(kvPair.Key);
                             break;

@@ -8,8 +8,6 @@ using System.Xml;
 using Melmedex.EngineeringData.Core;
 using Melmedex.EngineeringData.Material;
 
-using Melmedex.Core.DesignLink.TreeCommand;
-
 namespace Melmedex.EngineeringData.State
 {
 	/// <summary>
