@@ -89,7 +89,14 @@ namespace Melmedex.EngineeringData.State
                 {
                     string libAssemblyName = System.IO.Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
                     char ch = System.IO.Path.DirectorySeparatorChar;
-                    Assembly plugInAssembly = Assembly.LoadFrom(libAssemblyName + ch + node.Attributes["assembly"].Value);
+                    Assembly plugInAssembly = null;
+                    try
+                    {
+                        plugInAssembly = Assembly.LoadFrom(libAssemblyName + ch + node.Attributes["assembly"].Value);
+                    }
+                    catch (Exception)
+                    {
+                    }
                     if (plugInAssembly == null) continue;
 
                     try

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 
 using Melmedex.Core.Commands;
 using Melmedex.Core.DataModel;
@@ -43,6 +45,22 @@ namespace Melviren.EngineeringData.StateCheck.Tests
             ((EDMaterialProperty)inactive.MaterialProperties.Get(1)).DefinitionMethod = "Isotropic";
             ((EDMaterialProperty)inactive.MaterialProperties.Get(2)).Behavior = "Plastic";
             AssertState(EnumState.NoState, "Material 7 has no properties defined or active.  Define or unsuppress a material property.", inactive);
+
+            // a plugin in the config that cannot be loaded is skipped, and the identifiers after it still load
+            string configPath = Path.Combine(Path.GetDirectoryName(typeof(ResultCache).Assembly.Location), "EngineeringData.config");
+            string config = File.ReadAllText(configPath);
+            FieldInfo identifiers = typeof(ResultCache).Assembly.GetType("Melmedex.EngineeringData.State.StateCheck").GetField("identifiers", BindingFlags.Static | BindingFlags.NonPublic);
+            try
+            {
+                File.WriteAllText(configPath, config.Replace("<StateCheck>", "<StateCheck><StateIdentifier enabled=\"true\" assembly=\"Missing.dll\" class=\"Missing\" />"));
+                identifiers.SetValue(null, null);
+                AssertState(EnumState.Fail, "Density value 150 is above its maximum 100.  Enter a value within the limits.", NewMaterial(12, NewData("Density", 150)));
+            }
+            finally
+            {
+                File.WriteAllText(configPath, config);
+                identifiers.SetValue(null, null);
+            }
         }
 
         [Fact]
