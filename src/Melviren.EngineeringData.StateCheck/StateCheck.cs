@@ -15,7 +15,7 @@ namespace Melmedex.EngineeringData.State
     /// 
     /// The state information is read from the config file, and provides plugin support to return a state.
     /// 
-    /// Objects that have a GetState function will call the this GetState when requested.
+    /// Objects that have a GetState function will call this GetState when requested.
     /// Cached states are stored for given objects.
 	/// </summary>
     internal class StateCheck
@@ -54,7 +54,7 @@ namespace Melmedex.EngineeringData.State
 
         private static bool InitializeIdentifier()
         {
-            //+ Initialized Identifier list
+            // Initialize the identifier list
 
             identifiers = new List<IStateIdentifier>();
             string configFilePath = "";
@@ -62,9 +62,9 @@ namespace Melmedex.EngineeringData.State
             xmlDocument.XmlResolver = null;
             try
             {
-                string libAssemblyName = System.IO.Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
+                string libAssemblyFolder = System.IO.Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
                 char ch = System.IO.Path.DirectorySeparatorChar;
-                configFilePath = libAssemblyName + ch + "EngineeringData.config";
+                configFilePath = libAssemblyFolder + ch + "EngineeringData.config";
 
                 if (!File.Exists(configFilePath)) return false;
 
@@ -78,21 +78,21 @@ namespace Melmedex.EngineeringData.State
             XmlElement xmlEngineeringDataElement = xmlDocument.DocumentElement;
             if (xmlEngineeringDataElement == null || xmlEngineeringDataElement.Name != "EngineeringData") return false;
 
-            XmlNode xmlFixCheckNode = xmlEngineeringDataElement.SelectSingleNode("StateCheck");
-            if (xmlFixCheckNode == null) return false;
+            XmlNode xmlStateCheckNode = xmlEngineeringDataElement.SelectSingleNode("StateCheck");
+            if (xmlStateCheckNode == null) return false;
 
-            XmlNodeList xmlSupportCheckList = xmlFixCheckNode.SelectNodes("StateIdentifier[@enabled=\"true\"]");
+            XmlNodeList xmlStateIdentifierList = xmlStateCheckNode.SelectNodes("StateIdentifier[@enabled=\"true\"]");
 
-            foreach (XmlNode node in xmlSupportCheckList)
+            foreach (XmlNode node in xmlStateIdentifierList)
             {
                 if (node.Attributes["assembly"] != null && node.Attributes["class"] != null)
                 {
-                    string libAssemblyName = System.IO.Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
+                    string libAssemblyFolder = System.IO.Directory.GetParent(Assembly.GetExecutingAssembly().Location).FullName;
                     char ch = System.IO.Path.DirectorySeparatorChar;
                     Assembly plugInAssembly = null;
                     try
                     {
-                        plugInAssembly = Assembly.LoadFrom(libAssemblyName + ch + node.Attributes["assembly"].Value);
+                        plugInAssembly = Assembly.LoadFrom(libAssemblyFolder + ch + node.Attributes["assembly"].Value);
                     }
                     catch (Exception)
                     {
