@@ -28,7 +28,7 @@ namespace Melmedex.EngineeringData.State
                 return new EDState(EnumState.NoState, strMessage);
             }
 
-            int increment = 0;
+            int activeDataCount = 0;
             bool filterMaterialProperty = FilterInformation.FilterMaterialProperties(FilterInformation.ActiveStateFilter); // check if we have to filter properties
 
             // go through all material properties
@@ -67,13 +67,11 @@ namespace Melmedex.EngineeringData.State
                         {
 							if (materialPropertyData.IsUnderDefinedEdited)
 							{
-								EDState state = new EDState(EnumState.NoState, Utilities.Locale.IncompleteDataEvaluation(materialPropertyData.TypeName));
-								return state;
+								return new EDState(EnumState.NoState, Utilities.Locale.IncompleteDataEvaluation(materialPropertyData.TypeName));
 							}
 							else
 							{
-								EDState state = new EDState(EnumState.NoState, Utilities.Locale.UnderDefined(materialPropertyData.TypeName));
-								return state;
+								return new EDState(EnumState.NoState, Utilities.Locale.UnderDefined(materialPropertyData.TypeName));
 							}
 							
                         }
@@ -81,12 +79,12 @@ namespace Melmedex.EngineeringData.State
                         return new EDState(EnumState.Fail, message);
                     }
 
-                    increment++;
+                    activeDataCount++;
                 }
 
             }
 
-            if (increment == 0)
+            if (activeDataCount == 0)
             {
                 string strMessage = Message.Format("{0} has no properties defined or active.  Define or unsuppress a material property.", material.DisplayName);
                 return new EDState(EnumState.NoState, strMessage);
