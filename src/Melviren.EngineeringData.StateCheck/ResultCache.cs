@@ -19,7 +19,7 @@ namespace Melmedex.EngineeringData.State
         // Return a state for a given object 
         public static IState GetState(object objUnknown)
         {
-            // //- If we have a cache item, then return that, otherwise we need to generate a state
+            // If we have a cache item, then return that, otherwise we need to generate a state
             lock (ClassLock)
             {
                 if (_cacheStateColl.ContainsKey(objUnknown) == false ||
